@@ -103,7 +103,6 @@ namespace SimPad_Audio_Editor
 
             try
             {
-                // By index, because a drop can still add to the shared list meanwhile
                 for (int i = 0; i < items.Count; i++)
                 {
                     conversionItem item = items[i];

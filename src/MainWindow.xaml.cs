@@ -28,7 +28,7 @@ namespace SimPad_Audio_Editor
         private Converter converter;
         /// <summary>
         /// Mirrors conversionList.Items. Every add, remove and clear updates both, and the
-        /// conversion thread reads this list rather than the ListView.
+        /// conversion thread reads a copy of this list rather than the ListView.
         /// </summary>
         private List<conversionItem> listViewCopy;
 
@@ -155,8 +155,9 @@ namespace SimPad_Audio_Editor
 
             Thread conversionThread = new Thread(new ParameterizedThreadStart(converter.convertList));
             // The order of this array is what convertList receives: file list, output folder,
-            // window, and true for LLEAP mode. The list is shared with the thread, not copied.
-            var param = new object[] { listViewCopy, path, this, ModeSelector.SelectedItem == LleapMode };
+            // window, and true for LLEAP mode. The thread gets a copy, because a drop can still
+            // add to listViewCopy while it converts.
+            var param = new object[] { new List<conversionItem>(listViewCopy), path, this, ModeSelector.SelectedItem == LleapMode };
             conversionThread.Start(param);
         }
 
@@ -316,7 +317,8 @@ namespace SimPad_Audio_Editor
                 // An empty output folder gives "\name", which is rooted at the current drive.
                 string path = string.Format("{0}\\{1}", outputText.Text, filename);
 
-                if (File.Exists(path))
+                // SimPad mode writes the .raw beside path, so that is the file that must not exist
+                if (File.Exists(ModeSelector.SelectedItem == LleapMode ? path : Path.ChangeExtension(path, ".raw")))
                 {
                     sendMessage("Filename rejected", "Filename already exists.", "Warning");
                     return;
@@ -341,8 +343,18 @@ namespace SimPad_Audio_Editor
 
                 if (ModeSelector.SelectedItem == LleapMode)
                 {
-                    // No need to convert if no .raw set
-                    File.Copy(recording, path);
+                    // No need to convert if no .raw set. A failed copy, such as to a missing
+                    // folder, is reported as convertRecording does.
+                    try
+                    {
+                        File.Copy(recording, path);
+                    }
+                    catch (Exception ex)
+                    {
+                        labelStatus.Content = "Recording not saved: " + ex.Message;
+                        ButtonsReady(true);
+                        return;
+                    }
                     labelStatus.Content = "Ready to Record to .wav format.\nPlayback disabled because there is no recording.\nFile saved to Output folder.";
                     // A failed delete is ignored. The copy is already in place, but the recording
                     // then still counts as unsaved and can be saved again under another name.
@@ -438,12 +450,13 @@ namespace SimPad_Audio_Editor
             {
                 // Note that you can have more than one file.
                 string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
+                // As Add_Click's filter: .raw in LLEAP mode, .wav in SimPad mode, and .wma in both
+                string modeExtension = ModeSelector.SelectedItem == LleapMode ? ".raw" : ".wav";
                 foreach (string file in files)
                 {
-                    // Drag and drop accepts only lower-case .wav and .wma, whatever the mode, so
-                    // .raw files cannot be dropped in LLEAP mode. One matching file is enough to
-                    // allow the drop.
-                    if (Path.GetExtension(file) == ".wav" || Path.GetExtension(file) == ".wma")
+                    // Only lower-case extensions match. One matching file is enough to allow the
+                    // drop.
+                    if (Path.GetExtension(file) == modeExtension || Path.GetExtension(file) == ".wma")
                     {
                         // Set flag so files allowed to be dragged here.
                         setFlag = false;
@@ -453,7 +466,8 @@ namespace SimPad_Audio_Editor
             }
             else
             {
-                setFlag = false;
+                // Only files can be dropped; the drop handler expects a file list
+                setFlag = true;
             }
 
             if (setFlag)
@@ -467,13 +481,14 @@ namespace SimPad_Audio_Editor
         {
             // Adding processed files from drag and drop
             string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
+            string modeExtension = ModeSelector.SelectedItem == LleapMode ? ".raw" : ".wav";
             int bytes;
             string fileSize;
             foreach (string file in files)
             {
                 // Each dropped file is checked again here, so non-matching files in a mixed drop
                 // are skipped.
-                if (Path.GetExtension(file) == ".wav" || Path.GetExtension(file) == ".wma")
+                if (Path.GetExtension(file) == modeExtension || Path.GetExtension(file) == ".wma")
                 {
                     if (itemExists(file) == false)
                     {
@@ -491,8 +506,9 @@ namespace SimPad_Audio_Editor
         }
         private void Window_Closed(object sender, EventArgs e)
         {
-            // Close audio input stream before closing window
+            // Close the audio streams before closing window
             recorder.stopPlaying();
+            recorder.stopRecording();
         }
     }
 }
