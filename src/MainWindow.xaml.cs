@@ -445,7 +445,7 @@ namespace SimPad_Audio_Editor
         private void conversionList_DragOver(object sender, DragEventArgs e)
         {
             // Remove load functionality if no suitable files
-            bool setFlag = true;
+            bool refuseDrop = true;
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 // Note that you can have more than one file.
@@ -458,8 +458,8 @@ namespace SimPad_Audio_Editor
                     // drop.
                     if (Path.GetExtension(file) == modeExtension || Path.GetExtension(file) == ".wma")
                     {
-                        // Set flag so files allowed to be dragged here.
-                        setFlag = false;
+                        // Files are allowed to be dragged here.
+                        refuseDrop = false;
                         break;
                     }
                 }
@@ -467,10 +467,10 @@ namespace SimPad_Audio_Editor
             else
             {
                 // Only files can be dropped; the drop handler expects a file list
-                setFlag = true;
+                refuseDrop = true;
             }
 
-            if (setFlag)
+            if (refuseDrop)
             {
                 e.Effects = DragDropEffects.None;
                 e.Handled = true;
