@@ -413,14 +413,12 @@ namespace SimPad_Audio_Editor
 
         private void Label_Update(object sender, EventArgs e)
         {
-            // Main thread event handler
-            var labelText = (string) sender;
-            labelStatus.Content = labelText;
+            // Main thread event handler; the sender is the status text
+            labelStatus.Content = sender;
         }
         private void sendMessage(string headline, string message, string type)
         {
             MessageBoxImage image;
-            MessageBoxButton buttons = MessageBoxButton.OK;
             switch (type)
             {
                 case "Error":
@@ -440,7 +438,7 @@ namespace SimPad_Audio_Editor
                     image = MessageBoxImage.None;
                     break;
             }
-            MessageBox.Show(message, headline, buttons, image);
+            MessageBox.Show(message, headline, MessageBoxButton.OK, image);
         }
         private void conversionList_DragOver(object sender, DragEventArgs e)
         {
