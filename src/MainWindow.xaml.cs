@@ -57,7 +57,7 @@ namespace SimPad_Audio_Editor
             recorder.Label_Update += Label_Update;
 
             //Mode selector
-            string[] args = System.Environment.GetCommandLineArgs();
+            string[] args = Environment.GetCommandLineArgs();
             if (args.Length > 1)
             {
                 if (args[1].ToLower().Contains("lleap"))
