@@ -442,7 +442,8 @@ namespace SimPad_Audio_Editor
         }
         private void conversionList_DragOver(object sender, DragEventArgs e)
         {
-            // Remove load functionality if no suitable files
+            // Remove load functionality if no suitable files, or no files at all, since the drop
+            // handler expects a file list
             bool refuseDrop = true;
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -461,11 +462,6 @@ namespace SimPad_Audio_Editor
                         break;
                     }
                 }
-            }
-            else
-            {
-                // Only files can be dropped; the drop handler expects a file list
-                refuseDrop = true;
             }
 
             if (refuseDrop)
