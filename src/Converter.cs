@@ -132,7 +132,7 @@ namespace SimPad_Audio_Editor
 
         /// <summary>
         /// Runs on the thread that save_Click starts in SimPad mode. param is the recording, then
-        /// the target path, whose .wav becomes .raw.
+        /// the .raw target path.
         /// </summary>
         public void convertRecording(object param)
         {
@@ -142,7 +142,7 @@ namespace SimPad_Audio_Editor
 
             try
             {
-                convertFile(recording, Path.ChangeExtension((string)args[1], ".raw"));
+                convertFile(recording, (string)args[1]);
                 status = "Ready to Record to .raw format.\nPlayback disabled because there is no recording.\nFile saved to Output folder.";
                 // save_Click takes a missing recording to mean that it was saved. As in the LLEAP
                 // branch, a failed delete is ignored.

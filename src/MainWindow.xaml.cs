@@ -317,8 +317,13 @@ namespace SimPad_Audio_Editor
                 // An empty output folder gives "\name", which is rooted at the current drive.
                 string path = string.Format("{0}\\{1}", outputText.Text, filename);
 
-                // SimPad mode writes the .raw beside path, so that is the file that must not exist
-                if (File.Exists(ModeSelector.SelectedItem == LleapMode ? path : Path.ChangeExtension(path, ".raw")))
+                // SimPad mode saves the take converted to .raw
+                if (ModeSelector.SelectedItem != LleapMode)
+                {
+                    path = Path.ChangeExtension(path, ".raw");
+                }
+
+                if (File.Exists(path))
                 {
                     sendMessage("Filename rejected", "Filename already exists.", "Warning");
                     return;
@@ -370,7 +375,7 @@ namespace SimPad_Audio_Editor
                 {
                     // convert if .raw set
                     Thread conversionThread = new Thread(new ParameterizedThreadStart(converter.convertRecording));
-                    // convertRecording receives the recording path, then the target path.
+                    // convertRecording receives the recording path, then the .raw target path.
                     var param = new object[] { recording, path };
                     conversionThread.Start(param);
                 }
